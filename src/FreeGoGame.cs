@@ -256,7 +256,7 @@ public class FreeGoGame
                 return null;
         }
         // Ghost stones don't change turn, captures or ko.
-        if (type == Stone.AllStoneTypes.Ghost)
+        if (type == Stone.AllStoneTypes.None)
         {
             GhostStone gst = new GhostStone(position);
             AddGhostStone(gst);
@@ -322,11 +322,15 @@ public class FreeGoGame
         foreach (FreeGoItem item in itemList)
             if (item.IsSelected())
             {
-                d.list.Add(item);
+                // Stones go before edges, the order BestTouchingStoneAndEdge takes them in; ghost
+                // stones stand after the edges in itemList.
                 if (item is Stone)
-                    d.stones++;
+                    d.list.Insert(d.stones++, item);
                 else
+                {
+                    d.list.Add(item);
                     d.edges++;
+                }
             }
         return(d);
     }
@@ -1078,7 +1082,7 @@ public class FreeGoGame
     /// </summary>
     public bool LegalMove(FreePoint fp, Stone.AllStoneTypes type, ref string message)
     {
-        if (type == Stone.AllStoneTypes.Ghost)
+        if (type == Stone.AllStoneTypes.None)
             return true;
         bool legal = false;
         var realStone = new RealStone(fp, RealStone.AllToReal(type));

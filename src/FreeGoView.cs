@@ -412,9 +412,9 @@ namespace FreeGo
 		
 		private void ClosedHandler(object sender,EventArgs e)
 		{
-			// Only after the last MDI child closes are the menu items disabled and the connection
-			// dropped.
-			if(mainWin.MdiChildren.Length==0)
+			// Only when the last MDI child closes are the main window's buttons disabled and the
+			// connection dropped; the closing view is still among the MDI children here.
+			if(Array.TrueForAll(mainWin.MdiChildren,child=>child==this))
 			{
 				mainWin.DisableItems();
 				if(myDoc.IsConnected())
