@@ -29,7 +29,7 @@ namespace FreeGo.Tests
             bool served = false;
             var waiting = new Thread(() => served = black.Server());
             waiting.Start();
-            Thread.Sleep(300);
+            Thread.Sleep(500);
             Assert.Empty(Answering(() => Press("btnConnect"), 0, dialog => Choose(dialog, "clientButton", "localhost")));
             waiting.Join();
             Assert.True(served);
