@@ -23,7 +23,6 @@ public class Comms
 
     private TcpClient           client;
     private StreamWriter        writer;
-    private bool                connected = false;
     private Queue               messages = new Queue();
 
     //--------------------------------------------------//
@@ -32,7 +31,7 @@ public class Comms
     {
         get
         {
-            return connected;
+            return client != null;
         }
     }
 
@@ -80,7 +79,6 @@ public class Comms
         client = newClient;
         writer = new StreamWriter(newClient.GetStream());
         writer.AutoFlush = true;
-        connected = true;
 
         StreamReader reader = new StreamReader(newClient.GetStream());
         Thread thread = new Thread(() => Read(newClient, reader));
@@ -100,7 +98,6 @@ public class Comms
 
         TcpClient old = client;
         client = null;
-        connected = false;
         if(old != null)
             old.Close();
 
@@ -150,7 +147,7 @@ public class Comms
     private bool Send(string cmd, FreePoint point)
     {
         AddCmdAndPointToLog(cmd, point);
-        if(!connected)
+        if(!Connected)
             return false;
 
         try

@@ -8,7 +8,6 @@ namespace FreeGo.Tests
 {
     public class JobTests : WindowTest
     {
-        private const long centre = FreeGoGame.boardSize / 2;
         private const long step = 7280;     // centres of touching stones, along an axis
 
         private static FreePoint Grid(long column, long row) => new FreePoint(20000 + column * step, 20000 + row * step);

@@ -8,7 +8,6 @@ namespace FreeGo.Tests
 {
     public class NetworkTests : WindowTest
     {
-        private const long centre = FreeGoGame.boardSize / 2;
         private const string partnerLeft = "Your partner has disconnected.\nThe connection has been closed.";
         private const string badStone = "Your partner sent a stone that doesn't fit on the board.\nThe connection has been closed.";
 

@@ -15,6 +15,8 @@ namespace FreeGo.Tests
     /// </summary>
     public abstract class WindowTest : IDisposable
     {
+        protected const long centre = FreeGoGame.boardSize / 2;
+
         protected readonly FreeGoMain main;
 
         protected WindowTest()
