@@ -277,6 +277,10 @@ public class FreeGoDoc
                 return false;
             }
 
+        // The partner's turn starts at Black and each stone sent turns it; a pass makes it this board's turn
+        if((game.realStoneList.Count % 2 == 1) == (game.NextStone == RealStone.RealStoneType.Black))
+            comms.SendPassMessage();
+
         // Server always plays black
         ownedColour = Stone.AllStoneTypes.Black;
         return true;
@@ -293,6 +297,10 @@ public class FreeGoDoc
 
         if(comms.Connect(hostname))
         {
+            // The server's stones and pass set the turn counting from Black
+            if(game.NextStone != RealStone.RealStoneType.Black)
+                Pass(false);
+
             // Client always plays white
             ownedColour = Stone.AllStoneTypes.White;
             return true;

@@ -20,11 +20,13 @@ namespace FreeGo.Tests
 
         /// <summary>
         /// The black game waits for a connection on a thread of its own, while a new game
-        /// connects to it with the Connect button.
+        /// presses the given buttons and connects to it with the Connect button.
         /// </summary>
-        private FreeGoDoc NewGameConnectedTo(FreeGoDoc black)
+        private FreeGoDoc NewGameConnectedTo(FreeGoDoc black, params string[] pressFirst)
         {
             FreeGoDoc white = NewGame();
+            foreach (string button in pressFirst)
+                Press(button);
             bool served = false;
             var waiting = new Thread(() => served = black.Server());
             waiting.Start();
@@ -91,6 +93,36 @@ namespace FreeGo.Tests
             Press("btnDisconnect");
             Assert.Equal(new[] { partnerLeft }, Answering(() => { }, 1));
             Assert.False(black.IsConnected());
+        }
+
+        [Fact]
+        public void AfterConnectingBothGamesAgreeOnTheTurnWhateverTheirBoardsWentThrough()
+        {
+            // The waiting game took a stone back: one stone and Black to move.
+            FreeGoDoc black = NewGame();
+            FreeGoView blackView = ActiveView;
+            Click(blackView, MouseButtons.Left, centre, centre);
+            Click(blackView, MouseButtons.Left, 9000, 9000);
+            Click(blackView, MouseButtons.Right, 9000, 9000);
+            FreeGoDoc white = NewGameConnectedTo(black);
+            BothMoveInTurn(black, blackView, white, ActiveView);
+            Answering(() => Press("btnDisconnect"), 1);
+
+            // The connecting game passed on its empty board.
+            black = NewGame();
+            blackView = ActiveView;
+            white = NewGameConnectedTo(black, "btnPass");
+            BothMoveInTurn(black, blackView, white, ActiveView);
+        }
+
+        private static void BothMoveInTurn(FreeGoDoc black, FreeGoView blackView, FreeGoDoc white, FreeGoView whiteView)
+        {
+            int stones = black.Game.realStoneList.Count;
+            Pump(() => white.Game.realStoneList.Count == stones && white.Game.NextStone == black.Game.NextStone);
+            Assert.Empty(Answering(() => Click(blackView, MouseButtons.Left, 9000, 9000)));
+            Pump(() => white.Game.realStoneList.Count == stones + 1);
+            Assert.Empty(Answering(() => Click(whiteView, MouseButtons.Left, 9000, 50000)));
+            Pump(() => black.Game.realStoneList.Count == stones + 2);
         }
 
         [Fact]
