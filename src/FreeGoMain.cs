@@ -299,9 +299,10 @@ namespace FreeGo
 		}
 
 		/// <summary>
-		/// Handles what the partners have sent, on this window's thread. The timer
-		/// is stopped meanwhile, so a message box shown for one message doesn't let
-		/// the next ones be handled underneath it.
+		/// Handles what the partners have sent, on this window's thread, once for
+		/// each game however many views it has. The timer is stopped meanwhile, so
+		/// a message box shown for one message doesn't let the next ones be handled
+		/// underneath it.
 		/// </summary>
 		private void CommsTimerTickHandler(object sender,System.EventArgs e)
 		{
@@ -309,11 +310,9 @@ namespace FreeGo
 			try
 			{
 				foreach(FreeGoView view in MdiChildren)
-				{
-					FreeGoDoc doc=view.GetDocument();
-					doc.ResetCheckCommsAttention();
-					doc.CheckComms();
-				}
+					view.GetDocument().ResetCheckCommsAttention();
+				foreach(FreeGoView view in MdiChildren)
+					view.GetDocument().CheckComms();
 			}
 			finally
 			{
