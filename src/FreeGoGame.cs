@@ -891,7 +891,8 @@ public class FreeGoGame
             if (!culprit.OverlapsStone(cand))
             {
                 bool candidateOk = false;
-                // A candidate is accepted only if it overlaps none of the items in list.
+                // A candidate is accepted only if it overlaps none of the items in list, nor any
+                // other item on the board.
                 foreach (FreeGoItem other in list)
                     if (other.OverlapsStone(cand))
                     {
@@ -901,9 +902,13 @@ public class FreeGoGame
                 if (!candidateOk)
                 {
                     foreach (FreeGoItem other in itemList)
-                        if (checkGhosts || other is not GhostStone)
-                            other.OverlapsStone(cand);
-                    return(cand);
+                        if ((checkGhosts || other is not GhostStone) && other.OverlapsStone(cand))
+                        {
+                            candidateOk = true;
+                            break;
+                        }
+                    if (!candidateOk)
+                        return(cand);
                 }
             }
         }

@@ -195,9 +195,9 @@ namespace FreeGo
 		public override bool OverlapsStone(FreePoint stone)
 		{
 			long dist2=stone.DistanceTo(this).GetZ2();
-			// Compares squared distances to avoid a root; 3640² is 13249600 and fits easily in a
-			// long.
-			return dist2<=3640L*3640L;
+			// Compares squared distances to avoid a root; 7279² is 52983841, the largest square
+			// below one diameter (2 × 3640) squared, the limit Stone.OverlapsStone uses.
+			return dist2<=52983841L;
 		}
 
 		/// <summary>

@@ -287,8 +287,9 @@ namespace FreeGo
 		{
 			try 
 			{ 
-				g.FillEllipse(new SolidBrush(st.GetDrawingColour()),
-					GetStoneBoundingRectangle(st));
+				using(SolidBrush brush=new SolidBrush(st.GetDrawingColour()))
+					g.FillEllipse(brush,
+						GetStoneBoundingRectangle(st));
 				if(st.IsSelected())
 				{
 					Rectangle rectan=GetStoneBoundingRectangle(st);
@@ -300,7 +301,7 @@ namespace FreeGo
 						rectan.Top+wide/3,
 						rectan.Width-2*(wide/3),
 						rectan.Height-2*(wide/3));
-					g.FillEllipse(new SolidBrush(Color.Gray),inner_rect);
+					g.FillEllipse(Brushes.Gray,inner_rect);
 				}
 			}
 			catch(Exception e)
@@ -318,7 +319,7 @@ namespace FreeGo
 		{
 			try 
 			{ 
-				g.FillEllipse(new SolidBrush(Color.Goldenrod),
+				g.FillEllipse(Brushes.Goldenrod,
 					GetHaloBoundingRectangle(st));
 			}
 			catch(Exception e)
@@ -343,10 +344,10 @@ namespace FreeGo
 				// Fills the spare area beside or below the square board; with a square client area
 				// neither branch runs.
 				if(GetWidth()>GetHeight() && clip.Right>GetHeight())
-					e.Graphics.FillRectangle(new SolidBrush(Color.LightGreen),
+					e.Graphics.FillRectangle(Brushes.LightGreen,
 						GetHeight(),0,GetWidth()-GetHeight(),GetHeight());
 				else if(GetWidth()<GetHeight()&& clip.Bottom>GetWidth())
-					e.Graphics.FillRectangle(new SolidBrush(Color.LightGreen),
+					e.Graphics.FillRectangle(Brushes.LightGreen,
 						0,GetWidth(),GetWidth(),GetHeight()-GetWidth());
 			}
 			catch(Exception ex)
@@ -369,8 +370,8 @@ namespace FreeGo
 				if(stoneRect.IntersectsWith(clip))
 					Draw1Stone(st,e.Graphics);
 			}
-			SolidBrush gray=new SolidBrush(Color.Gray);
-			SolidBrush selected=new SolidBrush(Color.Black);
+			Brush gray=Brushes.Gray;
+			Brush selected=Brushes.Black;
 			// The edge strips are painted after the stones so that stones near the border are cut
 			// off by the frame.
 			if(clip.IntersectsWith(GetLeftRect()))
@@ -616,8 +617,7 @@ namespace FreeGo
 		
 		private Rectangle GetStoneBoundingRectangle(FreePoint st)
 		{
-			// The stone radius is 3640 board units, the same value Edge.OverlapsStone and
-			// FreePoint.OverlapsStone use.
+			// The stone radius is 3640 board units, the same value Edge.OverlapsStone uses.
 			return GetGeneralBoundingRectangle(st,3640L);
 		}
 		private Rectangle GetHaloBoundingRectangle(FreePoint st)

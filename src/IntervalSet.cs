@@ -126,6 +126,8 @@ namespace FreeGo
 					if(first.Finish && second.Start) this.AddSpecificAngle(first.Angle);
 					crossoverPoints.Remove(first);
 					crossoverPoints.Remove(second);
+					// The next elements moved down into this index, so it is looked at again.
+					i--;
 				}
 			}
 			// just in case we made crossoverPoints empty

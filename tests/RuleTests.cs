@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace FreeGo.Tests
@@ -35,6 +36,12 @@ namespace FreeGo.Tests
 
             FreePoint corner = Touching(doc, 100, 100, out _, doc.Game.left, doc.Game.top);
             Assert.Equal(new[] { 3640L, 3640L }, new[] { (long)corner.X, (long)corner.Y });
+            // A stone just overlapping the corner spot and one just overlapping the spot below it:
+            // the stone goes to a nearby spot that overlaps neither.
+            Stone(doc, 3640 + 7279, 3640);
+            Stone(doc, 3640, 3641 + 7279);
+            FreePoint squeezed = Touching(doc, 100, 100, out _, doc.Game.left, doc.Game.top);
+            Assert.DoesNotContain(doc.Game.realStoneList.Cast<Stone>(), st => st.OverlapsStone(squeezed));
 
             Stone ghost = Stone(doc, 9000, 40000, FreeGo.Stone.AllStoneTypes.None);
             var nearEdge = new Stone(Touching(doc, 5000, 50000, out _, ghost, doc.Game.left));
